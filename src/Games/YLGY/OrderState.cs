@@ -1,0 +1,11 @@
+namespace EvlaLio.Games.YLGY
+{
+    public enum OrderState
+    {
+        Creating,
+        Spliting,
+        Making,
+        Pop,
+        Done
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvlaLio.Games.YLGY
+{
+    public enum PasserbyState
+    {
+        Passerby,
+        Ordering,
+        Leave
+    }
+}
