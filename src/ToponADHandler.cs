@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using AnyThinkAds.Api;
 using Newtonsoft.Json;
 using UnityEngine;
-using UISystem;
 namespace EvlaLio
 {
     /// <summary>

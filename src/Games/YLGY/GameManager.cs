@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using UISystem;
 using UnityEngine;
 namespace EvlaLio.Games.YLGY
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Internal;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using EvlaLio.Framework.Utility;
 using UnityEngine.Events;
 
 namespace EvlaLio.Games.YLGY

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvlaLio.Framework.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,7 +32,7 @@ namespace EvlaLio.Games.YLGY
             bool newSpawn = false;
             if (pool.despawns.Count == 0)
             {
-                spawn = Instantiate(pool.pfb, parent).AddComponent<PooledObject>();
+                spawn = UnityEngine.Object.Instantiate(pool.pfb, parent).AddComponent<PooledObject>();
                 spawn.pool = pool;
                 spawn.callback = spawn.GetComponent<IPooledCallback>();
                 newSpawn = true;

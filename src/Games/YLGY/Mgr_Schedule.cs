@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvlaLio.Framework.Sounds;
-using EvlaLio.Framework.UI;
-using EvlaLio.Framework.Utility;
-using EvlaLio.Games.Common.Mgrs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -16,7 +12,7 @@ namespace EvlaLio.Games.YLGY
     public class Mgr_Schedule : MgrBase
     {
         #region 字段 + 属性
-        private static string url = "https://time.example/index.php/app/user/getNcdConf";
+        private static string url = Environment.GetEnvironmentVariable("TIME_SERVER_URL") ?? "https://time.example/index.php/app/user/getNcdConf";
         private List<Action<GameFrameInfo>> updaters = new List<Action<GameFrameInfo>>();
         private float m_speedFillAddRate = 0.0005f;
         private float m_speedFillSubRate = 0.02f;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using EvlaLio.Framework.Utility;
 using UnityEngine.Events;
 
 namespace EvlaLio.Games.YLGY

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using EvlaLio.Utils;
 using System.Linq;
 using UnityEngine;
 
@@ -235,7 +234,7 @@ namespace EvlaLio.Games.YLGY
             foreach (var item in production.ingredients)
             {
                 willTakeMap.TryGetValue(item, out var useCount);
-                var remainCount = item.data.count - useCount - 1;
+                var remainCount = item.data.count - useCount;
                 var needCount = production.ingredients.Where(t => t == item).Count();
                 UnityEngine.Debug.Log($"need count:{needCount}");
                 if (needCount > remainCount)

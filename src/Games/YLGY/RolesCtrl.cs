@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EvlaLio.Utils;
 using System.Linq;
 using UnityEngine;
 

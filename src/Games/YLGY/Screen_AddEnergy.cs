@@ -21,7 +21,7 @@ namespace EvlaLio.Games.YLGY
             {
                 gm.mgr_ad.PlayVideo((PlayADResultType evt) =>
                 {
-                    if (evt == PlayADResultType.Cancel) return;
+                    if (evt == PlayADResultType.failure) return;
 
                     gm.proxy.ChangeEnergy(receiveCount);
                     Hide();

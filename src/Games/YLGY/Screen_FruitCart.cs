@@ -65,7 +65,7 @@ namespace EvlaLio.Games.YLGY
         {
             gm.mgr_ad.PlayVideo((PlayADResultType evt) =>
             {
-                if (evt == PlayADResultType.Cancel) return;
+                if (evt == PlayADResultType.failure) return;
 
                 foreach (var item in fruits)
                 {

@@ -93,7 +93,7 @@ namespace EvlaLio.Games.YLGY
 			if (!gm.proxy.data.customKeys.Contains("新手引导_02"))
 			{
 
-				staffsCtrl.btn_addMaker.OnNextClick(Screen_Lead.instance.InvokeOnNext);
+				staffsCtrl.btn_addMaker.OnNextClick(() => Screen_Lead.instance.InvokeOnNext());
 				gm.mgr_ui.Pop<Screen_Lead>().SetUp("现在点击加号,再添加一个制作员",
 											staffsCtrl.btn_addMaker.transform, () =>
 											{
@@ -104,7 +104,7 @@ namespace EvlaLio.Games.YLGY
 			}
 			if (!gm.proxy.data.customKeys.Contains("新手引导_03"))
 			{
-				uiCtrl.btn_productionMenu.OnNextClick(Screen_Lead.instance.InvokeOnNext);
+				uiCtrl.btn_productionMenu.OnNextClick(() => Screen_Lead.instance.InvokeOnNext());
 				gm.mgr_ui.Pop<Screen_Lead>().SetUp("然后我们再选择要上架的奶茶",
 					uiCtrl.btn_productionMenu.transform,
 					() =>

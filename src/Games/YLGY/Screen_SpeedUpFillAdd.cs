@@ -10,12 +10,12 @@ namespace EvlaLio.Games.YLGY
         public override void OnInit()
         {
             btn_close.onClick = Hide;
-            // Any ad result other than Failed refills speedUpFill to 1 and closes the screen. A
+            // Any ad result other than failure refills speedUpFill to 1 and closes the screen. A
             // failed ad leaves it open.
             btn_add.onClick = () => {
                 gm.mgr_ad.PlayVideo((evt) =>
                 {
-                    if (evt != PlayADResultType.Failed)
+                    if (evt != PlayADResultType.failure)
                     {
                         gm.proxy.data.speedUpFill = 1;
                         Hide();

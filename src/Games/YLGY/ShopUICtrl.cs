@@ -1,4 +1,3 @@
-using EvlaLio.GameFrame;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -105,10 +105,10 @@ namespace EvlaLio.Games.YLGY
                 img_icon.sprite = gm.mgr_asset.spr_satffSpliter;
 
                 btn_levelUp.gameObject.SetActive(!proxy.isMaxLevel);
-                btn_levelUp.isInteractable = state != StaffSlot.StaffState.Lock;
+                btn_levelUp.isInteractable = state == StaffSlot.StaffState.Content;
                 btn_levelUp.onClick = () =>
                 {
-                    if (gm.proxy.TryUseMoney(proxy.curLevelSetting.cast))
+                    if (gm.proxy.TryUseMoney((proxy.curLevelSetting ?? proxy.nextLevelSetting).cast))
                     {
                         proxy.LevelUp();
                     }
@@ -142,10 +142,10 @@ namespace EvlaLio.Games.YLGY
                 img_icon.sprite = gm.mgr_asset.spr_staffMaker;
 
                 btn_levelUp.gameObject.SetActive(!proxy.isMaxLevel);
-                btn_levelUp.isInteractable = state != StaffSlot.StaffState.Lock;
+                btn_levelUp.isInteractable = state == StaffSlot.StaffState.Content;
                 btn_levelUp.onClick = () =>
                 {
-                    if (gm.proxy.TryUseMoney(proxy.curLevelSetting.cast))
+                    if (gm.proxy.TryUseMoney((proxy.curLevelSetting ?? proxy.nextLevelSetting).cast))
                     {
                         proxy.LevelUp();
                     }
