@@ -1,4 +1,3 @@
-using EvlaLio.Util;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using EvlaLio.Util;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -21,6 +21,7 @@ namespace EvlaLio.Games.YLGY
         {
             btn_get.onClick = NormalGet;
             btn_video.onClick = VideoGet;
+            btn_close.onClick = Hide;
         }
 
         public override void OnRelased()

@@ -1,4 +1,3 @@
-using EvlaLio.Util;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
