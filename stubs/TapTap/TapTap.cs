@@ -44,10 +44,10 @@ namespace TapTap.Login
             clientId = id;
         }
 
-        // The sign-in page stays up for a frame; then the device's user has signed in to this client.
+        // The sign-in page stays up for a second; then the device's user has signed in to this client.
         public static async Task<AccessToken> Login()
         {
-            await Task.Yield();
+            await Task.Delay(1000);
             PlayerPrefs.SetString(c_openidKey, Guid.NewGuid().ToString("N"));
             PlayerPrefs.SetString(c_tokenKey, clientId + "." + Guid.NewGuid().ToString("N"));
             PlayerPrefs.Save();

@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using EvlaLio.Games.YLGY;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// One world a test, built as the Player builds it, on a device of its own (log and save in a fresh folder), with
+    /// the time server stand-in on this machine.
+    /// </summary>
+    public static class World
+    {
+        public static readonly TimeServer.Server Clock;
+        static string s_dir;
+
+        static World()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Clock = new TimeServer.Server(port, 0);
+            Clock.Start();
+            Environment.SetEnvironmentVariable("TIME_SERVER_URL", Clock.Url + "index.php/app/user/getNcdConf");
+        }
+
+        public static GameManager gm => GameManager.instance;
+        public static MilkTeaShopProxy shop => GameManager.instance.proxy.shop;
+
+        /// <summary>A first launch on a new device; signedIn: the player signed in on an earlier launch.</summary>
+        public static GameManager Start(bool signedIn = true)
+        {
+            Clock.AdState = 0;
+            s_dir = Directory.CreateTempSubdirectory("game").FullName;
+            var game = Player.Session.Start(Path.Combine(s_dir, "Player.log"), Path.Combine(s_dir, "PlayerPrefs.json"), false);
+            if (signedIn)
+            {
+                PlayerPrefs.SetString(GameManager.c_antiAdditionKey, "防沉迷:登录成功");
+            }
+            Player.Session.Frames(2);
+            return game;
+        }
+
+        /// <summary>Quits and launches the game again on the same device.</summary>
+        public static GameManager Relaunch()
+        {
+            Player.Session.Quit();
+            var game = Player.Session.Start(Path.Combine(s_dir, "Player.log"), Path.Combine(s_dir, "PlayerPrefs.json"), false);
+            Player.Session.Frames(2);
+            return game;
+        }
+
+        /// <summary>Runs the Player's commands; returns what they print.</summary>
+        public static string Run(params string[] commands)
+        {
+            var output = "";
+            foreach (var command in commands)
+            {
+                output += Player.Session.Run(command);
+            }
+            return output;
+        }
+
+        public static void Frames(int count) => Player.Session.Frames(count);
+
+        /// <summary>Runs frames until the condition holds, at most the given game seconds.</summary>
+        public static void Until(Func<bool> condition, float seconds = 10)
+        {
+            for (int i = 0; i < seconds * 30 && !condition(); i++)
+            {
+                Player.Session.Frames(1);
+            }
+            Assert.True(condition(), "the game did not get there in time");
+        }
+
+        /// <summary>Runs frames until the time server has answered the game.</summary>
+        public static void Online() => Until(() => gm.mgr_schedule.onlineTime != default);
+
+        public static string Log => File.ReadAllText(Path.Combine(s_dir, "Player.log"));
+    }
+}
