@@ -87,6 +87,10 @@ namespace Player
             typeof(Mgr_UI).GetField("tr_pop", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, popRoot);
             foreach (var type in Game.GetTypes().Where(t => !t.IsAbstract && typeof(ScreenBase).IsAssignableFrom(t)))
                 ui.registers.Add((ScreenBase)Make(type, type.Name, s_prefabs, type.Name, null));
+            // The match screen's tool buttons, which the prefab wires to WashSlot and MoveOutSlot in Unity's inspector.
+            var match = ui.registers.OfType<Screen_MatchGame>().First().transform;
+            Child(nameof(Screen_MatchGame.WashSlot), match).gameObject.AddComponent<InspectorCall>().method = nameof(Screen_MatchGame.WashSlot);
+            Child(nameof(Screen_MatchGame.MoveOutSlot), match).gameObject.AddComponent<InspectorCall>().method = nameof(Screen_MatchGame.MoveOutSlot);
 
             var gm = new GameObject("GameManager").AddComponent<GameManager>();
             gm.mgr_ui = ui;
@@ -217,5 +221,14 @@ namespace Player
         }
 
         static AudioClip NewClip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+    }
+
+    // Stands in for a persistent onClick call set in Unity's inspector: the button calls a public method of the match screen.
+    [RequireComponent(typeof(Button))]
+    public class InspectorCall : MonoBehaviour
+    {
+        public string method;
+
+        void Awake() => GetComponent<Button>().onClick.AddListener(() => typeof(Screen_MatchGame).GetMethod(method).Invoke(Screen_MatchGame.instance, null));
     }
 }

@@ -104,7 +104,7 @@ namespace Player
             var button = go == null ? null : go.GetComponent<Button>();
             if (button == null) return $"no active button: {target}\n";
             if (!IsInteractable(button)) return $"button not interactable: {target}\n";
-            button.onClick.Invoke();
+            EventSystem(() => button.onClick.Invoke());
             return "";
         }
 
@@ -115,10 +115,23 @@ namespace Player
             var upHandlers = go == null ? new IPointerUpHandler[0] : go.GetComponents<IPointerUpHandler>();
             if ((down ? downHandlers.Length : upHandlers.Length) == 0) return $"no active pointer handler: {target}\n";
             if (down)
-                foreach (var handler in downHandlers) handler.OnPointerDown(new PointerEventData(null));
+                foreach (var handler in downHandlers) EventSystem(() => handler.OnPointerDown(new PointerEventData(null)));
             else
-                foreach (var handler in upHandlers) handler.OnPointerUp(new PointerEventData(null));
+                foreach (var handler in upHandlers) EventSystem(() => handler.OnPointerUp(new PointerEventData(null)));
             return "";
+        }
+
+        // As Unity's event system does, an exception in a handler is logged and the game goes on.
+        static void EventSystem(Action handle)
+        {
+            try
+            {
+                handle();
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
+            }
         }
 
         static string Show(string target)

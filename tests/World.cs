@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using EvlaLio.Games.YLGY;
 using UnityEngine;
 using Xunit;
@@ -69,12 +70,15 @@ namespace Tests
 
         public static void Frames(int count) => Player.Session.Frames(count);
 
-        /// <summary>Runs frames until the condition holds, at most the given game seconds.</summary>
-        public static void Until(Func<bool> condition, float seconds = 10)
+        /// <summary>Runs frames until the condition holds, for at most the given seconds of the wall clock, on which the
+        /// game's own delays run.</summary>
+        public static void Until(Func<bool> condition, float seconds = 20)
         {
-            for (int i = 0; i < seconds * 30 && !condition(); i++)
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition() && DateTime.Now < end)
             {
                 Player.Session.Frames(1);
+                Thread.Sleep(1);
             }
             Assert.True(condition(), "the game did not get there in time");
         }
