@@ -72,7 +72,7 @@ namespace DG.Tweening
             if (killed) return;
             killed = true;
             DOTween.tweens.Remove(this);
-            onKill?.Invoke();
+            Fire(onKill);
         }
 
         // Moves the tween on by dt seconds: the delay first, then its play. Returns the time left over
@@ -89,17 +89,30 @@ namespace DG.Tweening
             if (!started)
             {
                 started = true;
-                onStart?.Invoke();
+                Fire(onStart);
             }
             float left = Play(dt);
             if (left < 0 || killed) return -1;
-            onComplete?.Invoke();
+            Fire(onComplete);
             if (!nested) Kill();
             return left;
         }
 
         // Plays dt seconds; returns the time left over once the play has ended, else -1.
         internal abstract float Play(float dt);
+
+        // As DOTween's safe mode does, an exception in a callback is logged and the tween goes on.
+        private static void Fire(Action callback)
+        {
+            try
+            {
+                callback?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
     }
 
     public abstract class Tweener : Tween

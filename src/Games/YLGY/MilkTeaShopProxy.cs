@@ -262,7 +262,7 @@ namespace EvlaLio.Games.YLGY
 
         public void SetMainlyPopularize(ProductionProxy production)
         {
-            if (!m_usingProductions.Contains(production))
+            if (production != null && !m_usingProductions.Contains(production))
             {
                 return;
             }

@@ -28,7 +28,7 @@ namespace EvlaLio.Games.YLGY
 
         public int exp_max
         {
-            get { return levelUpCasts[data.level]; }
+            get { return levelUpCasts[System.Math.Min(data.level, levelUpCasts.Count - 1)]; }
         }
 
         public int level => data.level;
