@@ -39,7 +39,7 @@ namespace Tests
         {
             Clock.AdState = 0;
             s_dir = Directory.CreateTempSubdirectory("game").FullName;
-            var game = Player.Session.Start(Path.Combine(s_dir, "Player.log"), Path.Combine(s_dir, "PlayerPrefs.json"), false);
+            var game = Launch();
             if (signedIn)
             {
                 PlayerPrefs.SetString(GameManager.c_antiAdditionKey, "防沉迷:登录成功");
@@ -52,10 +52,12 @@ namespace Tests
         public static GameManager Relaunch()
         {
             Player.Session.Quit();
-            var game = Player.Session.Start(Path.Combine(s_dir, "Player.log"), Path.Combine(s_dir, "PlayerPrefs.json"), false);
+            var game = Launch();
             Player.Session.Frames(2);
             return game;
         }
+
+        static GameManager Launch() => Player.Session.Start(Path.Combine(s_dir, "Player.log"), Path.Combine(s_dir, "PlayerPrefs.json"), false);
 
         /// <summary>Runs the Player's commands; returns what they print.</summary>
         public static string Run(params string[] commands)
