@@ -16,7 +16,7 @@ namespace Player
 {
     static class Scene
     {
-        // The lists the code indexes, by "DeclaringType.field", and their counts; every other list stays empty.
+        // The lists the code indexes or shows, by "DeclaringType.field", and their counts; every other list stays empty.
         static readonly Dictionary<string, int> ListCounts = new Dictionary<string, int>
         {
             ["ShopUICtrl.storageSlots"] = GameManager.c_FruitCount,
@@ -28,6 +28,8 @@ namespace Player
             ["StaffPanel.spliterSlots"] = GameManager.c_MaxStaffCount_Spliter,
             ["StaffPanel.makersSlots"] = GameManager.c_MaxStaffCount_Maker,
             ["ProductionDrawSlot.ingredients"] = 3,
+            ["ProductionDrawSlot.go_stars"] = 5,
+            ["ProductionDrawSlot.go_raritys"] = 3,
             ["GameFruitDrawSlot.sprs"] = 3,
             ["Screen_ProductionDetail.slot_ingredients"] = 3,
             ["Screen_ProductionLottery.result_ingDrawers"] = 3,

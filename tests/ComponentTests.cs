@@ -18,7 +18,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EITip_floats_up_fades_and_calls_back()
+        public void EITipFloatsUpFadesAndCallsBack()
         {
             Start();
             var tip = New<EITip>("tip");
@@ -46,7 +46,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EISlot_setters_chain_and_update_the_widgets_it_has()
+        public void EISlotSettersChainAndUpdateTheWidgetsItHas()
         {
             Start();
             var slot = New<EISlot>("slot");
@@ -70,7 +70,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ImageScaler_sets_native_size_and_fits_its_parent()
+        public void ImageScalerSetsNativeSizeAndFitsItsParent()
         {
             Start();
             var box = New<RectTransform>("box");
@@ -95,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EIDOTweenAnimationCtrl_plays_on_enable_and_completes_on_disable()
+        public void EIDOTweenAnimationCtrlPlaysOnEnableAndCompletesOnDisable()
         {
             Start();
             var go = new GameObject("animated");
@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Screen_Confirm_runs_the_chosen_action_and_hides()
+        public void Screen_ConfirmRunsTheChosenActionAndHides()
         {
             Start();
             bool confirmed = false, cancelled = false;
@@ -138,7 +138,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Drawers_show_a_level_and_a_location_and_TalkTextBox_a_two_second_bubble()
+        public void DrawersShowALevelAndALocationAndTalkTextBoxATwoSecondBubble()
         {
             Start();
             var level = New<ShopLevelDrawer>("level");

@@ -50,13 +50,14 @@ namespace Tests
         static IngredientProxy MatchThree()
         {
             var kind = Kinds[0];
-            Deal(Top, kind, kind, kind);
-            Top.Take(3).ToList().ForEach(Tap);
+            var open = Pads.Where(pad => pad.isClickable).ToList();
+            Deal(open, kind, kind, kind);
+            open.Take(3).ToList().ForEach(Tap);
             return kind;
         }
 
         [Fact]
-        public void Start_deals_14_unlocked_ingredients_refreshes_prays_and_opens_the_board_for_5_energy()
+        public void StartDeals14UnlockedIngredientsRefreshesPraysAndOpensTheBoardFor5Energy()
         {
             Start();
             var start = OpenStart();
@@ -96,7 +97,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Three_alike_vanish_and_are_counted_and_clearing_the_board_opens_the_result()
+        public void ThreeAlikeVanishAndAreCountedAndClearingTheBoardOpensTheResult()
         {
             OpenBoard();
             var kinds = Kinds;
@@ -120,14 +121,19 @@ namespace Tests
         }
 
         [Fact]
-        public void Result_settles_the_matches_into_stock_and_the_video_triples_them()
+        public void ResultSettlesTheMatchesIntoStockAndTheVideoTriplesThem()
         {
-            OpenBoard();
+            Start();
+            gm.TestAddOrderCount(0, 3 + 5 + 10);
+            Assert.Equal(2, shop.curLevelSetting.fruitMulti);
+            OpenStart();
+            Run("click btn_start");
             var kind = MatchThree();
+            var stock = kind.data.count;
             Run("click btn_result");
-            Assert.Contains("text_count text=\"3\"", Run("show Screen_MatchGameResult(Clone)"));
+            Assert.Contains("text_count text=\"6\"", Run("show Screen_MatchGameResult(Clone)"));
             Run("click btn_settle");
-            Assert.Equal(53, kind.data.count);
+            Assert.Equal(stock + 6, kind.data.count);
             Assert.False(Board.isShow);
             Assert.False(Board.proxy.data.isGaming);
 
@@ -137,11 +143,11 @@ namespace Tests
             var before = kind.data.count;
             Run("click btn_result", "click btn_video");
             Until(() => !Board.isShow);
-            Assert.Equal(before + 9, kind.data.count);
+            Assert.Equal(before + 18, kind.data.count);
         }
 
         [Fact]
-        public void The_sorted_tray_matches_three_alike_tapped_apart()
+        public void TheSortedTrayMatchesThreeAlikeTappedApart()
         {
             OpenBoard();
             var high = Kinds.Last();
@@ -156,7 +162,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A_full_tray_refuses_tiles_and_fails_once_a_tile_waits_in_the_single_slot()
+        public void AFullTrayRefusesTilesAndFailsOnceATileWaitsInTheSingleSlot()
         {
             OpenBoard();
             var kinds = Kinds;
@@ -179,7 +185,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Covered_tiles_wait_for_the_tile_above_WashSlot_shuffles_and_MoveOutSlot_stacks_tray_tiles_at_the_back()
+        public void CoveredTilesWaitForTheTileAboveWashSlotShufflesAndMoveOutSlotStacksTrayTilesAtTheBack()
         {
             OpenBoard();
             var before = Pads.Select(pad => pad.proxy.ingredient).ToList();
@@ -211,7 +217,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PadGridBlocker_blocks_the_cells_around_a_tile()
+        public void PadGridBlockerBlocksTheCellsAroundATile()
         {
             var blocker = new PadGridBlocker();
             Assert.True(blocker.TryAddBlock(new Vector3Int(2, 2, 1)));
@@ -224,7 +230,7 @@ namespace Tests
         }
 
         [Fact]
-        public void GameUtil_picks_by_weight_and_at_random()
+        public void GameUtilPicksByWeightAndAtRandom()
         {
             var weights = new List<int> { 0, 3, 0, 1 };
             var picks = Enumerable.Range(0, 400).Select(_ => weights.RandomByWeight()).ToList();

@@ -75,7 +75,7 @@ namespace EvlaLio.Games.YLGY
             // 添加食材
             foreach (var item in gameui.proxy.data.matchs)
             {
-                gm.proxy.shop.ChangeIngredientCount(item.id, item.count);
+                gm.proxy.shop.ChangeIngredientCount(item.id, item.count * multi);
             }
             gameui.proxy.data.isGaming = false;
             gameui.Hide();
@@ -90,7 +90,7 @@ namespace EvlaLio.Games.YLGY
                 // 添加食材
                 foreach (var item in gameui.proxy.data.matchs)
                 {
-                    gm.proxy.shop.ChangeIngredientCount(item.id, item.count * 3);
+                    gm.proxy.shop.ChangeIngredientCount(item.id, item.count * multi * 3);
                 }
 
                 gameui.proxy.data.isGaming = false;
