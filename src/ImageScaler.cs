@@ -22,11 +22,12 @@ namespace EvlaLio
         {
             m_cts?.Cancel();
             m_cts = new CancellationTokenSource();
+            var token = m_cts.Token;
             if (isFitOnEnable)
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    if (m_cts.IsCancellationRequested) return;
+                    if (token.IsCancellationRequested) return;
                     SetNativeSize();
                     Fit();
                     await Task.Yield();

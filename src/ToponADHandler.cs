@@ -148,11 +148,14 @@ namespace EvlaLio
 
             private void Client_onAdVideoCloseEvent(object sender, ATAdRewardEventArgs e)
             {
-                // A close without a reward invokes no callback, so the caller gets no result in
-                // that case.
+                // A close without a reward reports a failure, so the caller gives no reward.
                 if (e.isRewarded)
                 {
                     InvokePlayADCallback(e.placementId, PlayADResultType.successed);
+                }
+                else
+                {
+                    InvokePlayADCallback(e.placementId, PlayADResultType.failure);
                 }
                 Debug.Log("cb广告关闭:isReward:" + e.isRewarded.ToString());
             }

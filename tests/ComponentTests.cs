@@ -168,6 +168,16 @@ namespace Tests
             Frames(10);
             Assert.True(done);
             Assert.False(talk.gameObject.activeSelf);
+            // new words on a talking box replace the old ones for another two seconds
+            talk = gm.mgr_ui.ShowTalkText(talker);
+            talk.ShowWords("先来一杯");
+            Frames(30);
+            talk.ShowWords("再来一杯");
+            Assert.Contains("再来一杯", Run("show talker"));
+            Frames(55);
+            Assert.True(talk.gameObject.activeSelf);
+            Frames(10);
+            Assert.False(talk.gameObject.activeSelf);
         }
     }
 }

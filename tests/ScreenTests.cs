@@ -25,10 +25,14 @@ namespace Tests
             Assert.Equal(teas.Take(7).Append(teas[8]), shop.usingProductions);
             Assert.Same(teas[0], shop.mainlyPopularize);
             AssertMasksFollowTheMenu();
-            Run("click pfb_pdslot_menu(Clone)#8/btn_click");
-            Assert.Equal(teas.Skip(1).Take(6).Append(teas[8]), shop.usingProductions);
+            Run("click pfb_pdslot_menu(Clone)#7/btn_click");
+            Assert.Equal(teas.Take(7).Append(teas[8]), shop.usingProductions);
             Assert.Same(teas[1], shop.mainlyPopularize);
             Assert.Contains("go_onSelected", Run("show pfb_pdslot_menu(Clone)#7"));
+            Assert.DoesNotContain("go_onSelected", Run("show pfb_pdslot_menu(Clone)#8"));
+            Run("click pfb_pdSlot_detail(Clone)#2/btn_click");
+            Assert.Equal(teas.Take(1).Concat(teas.Skip(2).Take(5)).Append(teas[8]), shop.usingProductions);
+            Assert.Same(teas[0], shop.mainlyPopularize);
             AssertMasksFollowTheMenu();
             Run("click Screen_ProductionSelect(Clone)/btn_close");
             Assert.DoesNotContain(Screen_MilkTeaShop.instance.uiCtrl.storageSlots, s => s.go_mask.activeSelf);
@@ -72,8 +76,17 @@ namespace Tests
             Assert.Equal(0, gm.proxy.data.lottery);
             Assert.Equal(1, Gained());
             Assert.Equal(exps[lottery.result_pdDrawer.production] + 1, lottery.result_pdDrawer.production.data.exp);
+            Assert.Equal(lottery.result_pdDrawer.production.data.exp == 1, lottery.go_isFirstGetted.activeSelf);
             Assert.Contains("抽奖次数不足", Run("click btn_draw", "show"));
             Until(() => lottery.btn_video.isInteractable);
+            // a failed ad draws nothing and starts no cooldown
+            var field = typeof(Mgr_AD).GetField("m_handler", BindingFlags.NonPublic | BindingFlags.Instance);
+            var handler = field.GetValue(gm.mgr_ad);
+            field.SetValue(gm.mgr_ad, null);
+            Run("click btn_video");
+            Until(() => Run("show tr_pop").Contains("广告错误"));
+            Assert.Equal(1, Gained());
+            field.SetValue(gm.mgr_ad, handler);
             Run("click btn_video");
             Until(() => Gained() == 2);
             Assert.Contains("等待广告冷却中", Run("click btn_jump", "click btn_video", "show"));
@@ -91,6 +104,14 @@ namespace Tests
             Run("click btn_get");
             Assert.Equal(1, gm.proxy.data.lottery);
             Assert.Contains("text_progress text=\"10/30\"", Run("show pfb_productionAchieveSlot(Clone)"));
+            // the last request claimed, there is nothing more to claim
+            tea.data.achive = tea.setting.Rarity.AchieveRequests.Count - 1;
+            tea.AddOrderCount(tea.achieveRequest);
+            Run("click btn_get");
+            Frames(1);
+            Assert.Equal(2, gm.proxy.data.lottery);
+            Assert.Equal("button not interactable: btn_get\n", Run("click btn_get"));
+            Assert.DoesNotContain("Exception", Log);
         }
 
         [Fact]
@@ -109,7 +130,10 @@ namespace Tests
             Run("click btn_levelUp");
             Assert.Equal((2, 50L), (shop.spliters[0].data.level, gm.proxy.data.money));
             Assert.Contains("text_levelUpNeedMoney text=\"300\"", Run("show staffPanel"));
-            Assert.Equal("button not interactable: btn_levelUp\n", Run("click makersSlots_0/btn_click", "click btn_levelUp"));
+            Assert.Contains("金币不足!", Run("click makersSlots_0/btn_click", "click btn_levelUp", "show"));
+            gm.proxy.ChangeMoney(100);
+            Run("click btn_levelUp");
+            Assert.Equal((1, 0L), (shop.makers[0].data.level, gm.proxy.data.money));
         }
 
         [Fact]
@@ -148,6 +172,10 @@ namespace Tests
                 Run($"click Screen_FruitCart(Clone)/{button}");
                 Until(() => fruits.Select(f => f.data.count).SequenceEqual(counts));
             }
+            gm.proxy.gameTime = gm.proxy.gameTime.Date.AddDays(1).AddHours(8).AddSeconds(-10);
+            Frames(5);
+            Run("click pfb_btn_eventPop(Clone)", "click Screen_FruitCart(Clone)/btn_close");
+            Assert.DoesNotContain("Screen_FruitCart", Run("show"));
         }
 
         [Fact]
@@ -185,6 +213,7 @@ namespace Tests
         {
             Start();
             var tea = shop.productions.First(p => p.setting.RarityIndex == 1);
+            Assert.Equal((0, 20), (tea.level, tea.price));
             tea.AddExp(1);
             Assert.Equal((1, 0, 2, 20), (tea.level, tea.exp_cur, tea.exp_max, tea.price));
             tea.AddExp(1);

@@ -1,7 +1,12 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
 using EvlaLio.Games.YLGY;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Tests.World;
 
@@ -45,6 +50,9 @@ namespace Tests
         [Fact]
         public void SaveAndContinue()
         {
+            // saved on a device in one language, continued in another
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Start();
             Recruit();
             Run("click btn_next", "click btn_productionMenu", "click " + FirstTea);
@@ -56,6 +64,8 @@ namespace Tests
             Online();
             gm.proxy.lastRecoverEnergyTime -= TimeSpan.FromMinutes(5);
             var tea = shop.usingProductions.Single().setting.id;
+            Player.Session.Quit();
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
             Relaunch();
             Assert.Equal(123, gm.proxy.data.money);
             Assert.Equal(43, shop.ingredients[0].data.count);
@@ -73,6 +83,7 @@ namespace Tests
             Assert.Equal(30, gm.proxy.data.energy);
             gm.mgr_save.DeleteSave();
             Assert.False(PlayerPrefs.HasKey(Mgr_Save.Key));
+            CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]
@@ -106,8 +117,44 @@ namespace Tests
             Frames(1);
             Assert.Contains("text_energy text=\"26/30\"", Run("show"));
             Assert.Contains("text_energyLeftTime text=\"0:59\"", Run("show"));
+
+            // a malformed answer fails the request, and the recovery asks again (once the answers on their way have come)
+            var settled = DateTime.Now.AddSeconds(0.5);
+            Until(() => DateTime.Now > settled);
+            var url = typeof(Mgr_Schedule).GetField("url", BindingFlags.NonPublic | BindingFlags.Static);
+            var server = url.GetValue(null);
+            var bad = new HttpListener();
+            bad.Prefixes.Add($"http://127.0.0.1:{FreePort()}/");
+            bad.Start();
+            var answered = 0;
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var context = bad.GetContext();
+                        context.Response.OutputStream.Write("{}"u8);
+                        context.Response.Close();
+                        answered++;
+                    }
+                }
+                catch (Exception)
+                {
+                    // closed
+                }
+            }) { IsBackground = true }.Start();
+            url.SetValue(null, bad.Prefixes.Single() + "index.php/app/user/getNcdConf");
+            gm.proxy.lastRecoverEnergyTime -= TimeSpan.FromMinutes(1);
+            gm.proxy.SetEnergyReciveLeftTime(TimeSpan.Zero);
+            Until(() => answered > 0);
+            Frames(2);
+            url.SetValue(null, server);
+            Until(() => gm.proxy.data.energy == 27);
+            bad.Close();
+
             Run("click btn_addEnergy", "click btn_video");
-            Until(() => gm.proxy.data.energy == 46);
+            Until(() => gm.proxy.data.energy == 47);
             Assert.DoesNotContain("Screen_AddEnergy", Run("show"));
         }
 
@@ -131,6 +178,18 @@ namespace Tests
             Assert.Equal(3, gm.proxy.data.customKeys.Count);
             Assert.Contains("新手引导_03", gm.proxy.data.customKeys);
             Assert.DoesNotContain("Exception", Log);
+
+            // a step's target keeps the canvas it has of its own
+            var target = new GameObject("target", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
+            var canvas = target.GetComponent<Canvas>();
+            canvas.sortingOrder = 5;
+            var lead = gm.mgr_ui.Pop<Screen_Lead>();
+            lead.SetUp("看这里", target.transform);
+            Assert.Equal((true, 10001), (canvas.overrideSorting, canvas.sortingOrder));
+            lead.InvokeOnNext();
+            Frames(1);
+            Assert.True(canvas && target.GetComponent<GraphicRaycaster>());
+            Assert.Equal((false, 5), (canvas.overrideSorting, canvas.sortingOrder));
         }
 
         [Fact]
@@ -144,6 +203,12 @@ namespace Tests
             Assert.DoesNotContain("pfb_btn_add", Run("show"));
             Assert.Contains("pfb_spliter(Clone)", Run("show tr_spliterLayer"));
             Assert.Contains("pfb_maker(Clone)", Run("show tr_makerLayer"));
+            // the shop screen hidden and shown again keeps one of each
+            gm.mgr_ui.RouteTo<Screen_MilkTeaShop>();
+            Frames(1);
+            var staffs = Screen_MilkTeaShop.instance.staffsCtrl;
+            Assert.Equal((4, 4), (staffs.spliters.Count, staffs.makers.Count));
+            Assert.DoesNotContain("pfb_spliter(Clone)#2", Run("show tr_spliterLayer"));
         }
 
         [Fact]
@@ -173,6 +238,8 @@ namespace Tests
             Assert.False(At(23).isOrderTime);
             var rates = Enumerable.Range(0, 24).Select(h => At(h).customerRate).ToArray();
             Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, 0, 0, 0.25f, 0.5f, 1, 1, 1, 1, 1, 1, 1, 1, 2, 2, 2, 1, 0.5f, 0.25f }, rates);
+            var midnight = new GameFrameInfo { lastGameTime = new DateTime(1, 1, 31, 23, 59, 59), curGameTime = new DateTime(1, 2, 1, 0, 0, 1) };
+            Assert.Equal((true, true, true, true), (midnight.isSecondChanged, midnight.isMinuteChanged, midnight.isHourChanged, midnight.isDayChanged));
         }
 
         [Fact]

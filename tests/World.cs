@@ -22,13 +22,18 @@ namespace Tests
 
         static World()
         {
+            Clock = new TimeServer.Server(FreePort(), 0);
+            Clock.Start();
+            Environment.SetEnvironmentVariable("TIME_SERVER_URL", Clock.Url + "index.php/app/user/getNcdConf");
+        }
+
+        public static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Clock = new TimeServer.Server(port, 0);
-            Clock.Start();
-            Environment.SetEnvironmentVariable("TIME_SERVER_URL", Clock.Url + "index.php/app/user/getNcdConf");
+            return port;
         }
 
         public static GameManager gm => GameManager.instance;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace EvlaLio.Games.YLGY
@@ -25,7 +26,7 @@ namespace EvlaLio.Games.YLGY
             set
             {
                 m_gameTime = value;
-                data.gameTime = Convert.ToString(value);
+                data.gameTime = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
         }
 
@@ -35,7 +36,7 @@ namespace EvlaLio.Games.YLGY
             set
             {
                 m_lastRecoverEnergyTime = value;
-                data.lastRecoverEnergyTime = Convert.ToString(value);
+                data.lastRecoverEnergyTime = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
         }
 
@@ -46,9 +47,9 @@ namespace EvlaLio.Games.YLGY
         public GameDataProxy(GameData data)
         {
             this.data = data;
-            m_gameTime = string.IsNullOrEmpty(data.gameTime) ? default : Convert.ToDateTime(data.gameTime);
+            m_gameTime = string.IsNullOrEmpty(data.gameTime) ? default : Convert.ToDateTime(data.gameTime, CultureInfo.InvariantCulture);
             m_lastRecoverEnergyTime =
-                string.IsNullOrEmpty(data.lastRecoverEnergyTime) ? default : Convert.ToDateTime(data.lastRecoverEnergyTime);
+                string.IsNullOrEmpty(data.lastRecoverEnergyTime) ? default : Convert.ToDateTime(data.lastRecoverEnergyTime, CultureInfo.InvariantCulture);
             
             this.shop = new MilkTeaShopProxy(data.shop);
             this.match = new MatchGameProxy(data.match);

@@ -104,7 +104,7 @@ namespace EvlaLio.Games.YLGY
             }
             if(text_name != null)
             {
-                text_name.text = setting.name;
+                text_name.text = setting?.name;
             }
 
             return this;
@@ -173,6 +173,7 @@ namespace EvlaLio.Games.YLGY
 
             var duration = 0.25f;
             Tween twn = null;
+            token.Register(() => twn?.Kill());
             try
             {
                 twn = DOTween.To(() => tr_root.localEulerAngles.y, ctx => tr_root.localEulerAngles = new Vector3(0, ctx, 0), -90, duration)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 namespace EvlaLio.Games.YLGY
@@ -82,8 +83,8 @@ namespace EvlaLio.Games.YLGY
                 data = new GameData();
                 data.energy = 30;
                 data.speedUpFill = 1f;
-                // Default DateTime plus 9 h, written as a string in the current culture's format.
-                data.gameTime = Convert.ToString(new DateTime() + TimeSpan.FromHours(9));
+                // Default DateTime plus 9 h, written as a string in the invariant culture's format.
+                data.gameTime = Convert.ToString(new DateTime() + TimeSpan.FromHours(9), CultureInfo.InvariantCulture);
                 proxy = new GameDataProxy(data);
                 proxy.shop.productions.Where(item => item.setting.RarityIndex == 0).ToList().ForEach((item) => item.AddExp(1));
                 proxy.shop.ingredients.Where(item => item.setting.rarity == 0).ToList().ForEach((item) => item.ChangeCount(50));

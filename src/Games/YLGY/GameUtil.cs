@@ -21,7 +21,7 @@ namespace EvlaLio.Games.YLGY
             {
                 throw new ArgumentOutOfRangeException("总权重不能为0");
             }
-            float r = UnityEngine.Random.Range(0, weight);
+            float r = UnityEngine.Random.Range(0, (int)weight);
             for (int i = 0; i < weights.Count; i++)
             {
                 int w = weights[i];

@@ -41,6 +41,7 @@ namespace EvlaLio.Games.YLGY
             this.m_result = result;
             this.m_fakeCount = fakeCount;
 
+            fakesLib ??= GameManager.instance.mgr_asset.ingredient.list;
             this.m_fakes.Clear();
             this.m_fakes.Add(this.slots[0].setting ?? GameManager.instance.mgr_asset.ingredient.list[0]);
             for (int i = 0; i < fakeCount + this.slots.Count; i++) 

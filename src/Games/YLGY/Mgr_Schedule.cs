@@ -238,14 +238,25 @@ namespace EvlaLio.Games.YLGY
                         return;
                     }
 
-                    var jo = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text);
-                    //时间戳字符串
-                    var tick = jo["data"]["NCD_TIMESTAMP"].ToObject<string>();
-                    DateTime staDt = TimeZone.CurrentTimeZone.ToLocalTime(
-                        new DateTime(1970, 1, 1));
-                    DateTime dt = staDt.AddSeconds(Convert.ToDouble(tick));
-                    GameManager.instance.mgr_schedule.onlineTime = dt;
-                    GameManager.instance.mgr_ad.state = jo["data"]["NCD_ADV_STATE"].ToObject<int>();
+                    DateTime dt;
+                    try
+                    {
+                        var jo = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text);
+                        //时间戳字符串
+                        var tick = jo["data"]["NCD_TIMESTAMP"].ToObject<string>();
+                        DateTime staDt = TimeZone.CurrentTimeZone.ToLocalTime(
+                            new DateTime(1970, 1, 1));
+                        dt = staDt.AddSeconds(Convert.ToDouble(tick));
+                        GameManager.instance.mgr_schedule.onlineTime = dt;
+                        GameManager.instance.mgr_ad.state = jo["data"]["NCD_ADV_STATE"].ToObject<int>();
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.LogException(e);
+                        OnGetOnlineTime?.Invoke(false, default(DateTime));
+                        OnGetOnlineTime = null;
+                        return;
+                    }
                     OnGetOnlineTime?.Invoke(true, dt);
                     OnGetOnlineTime = null;
                 };
@@ -268,10 +279,10 @@ namespace EvlaLio.Games.YLGY
         public DateTime lastGameTime;
         public DateTime curGameTime;
         
-        public bool isSecondChanged => curGameTime.Second - lastGameTime.Second > 0;
-        public bool isMinuteChanged => curGameTime.Minute - lastGameTime.Minute > 0;
-        public bool isHourChanged => curGameTime.Hour - lastGameTime.Hour > 0;
-        public bool isDayChanged => curGameTime.Day - lastGameTime.Day > 0;
+        public bool isSecondChanged => curGameTime.Second != lastGameTime.Second;
+        public bool isMinuteChanged => curGameTime.Minute != lastGameTime.Minute;
+        public bool isHourChanged => curGameTime.Hour != lastGameTime.Hour;
+        public bool isDayChanged => curGameTime.Day != lastGameTime.Day;
         public bool isOrderTime => curGameTime.Hour >= 8 && curGameTime.Hour < 23;
 
         public float customerRate

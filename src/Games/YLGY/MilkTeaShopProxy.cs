@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Enumerable = System.Linq.Enumerable;
 
@@ -53,7 +54,7 @@ namespace EvlaLio.Games.YLGY
             set
             {
                 m_lastFreeLotteryTime = value;
-                data.lastFreeLotteryTime = Convert.ToString(value);
+                data.lastFreeLotteryTime = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
         }
 
@@ -74,7 +75,7 @@ namespace EvlaLio.Games.YLGY
         {
             this.data = data;
             lastFreeLotteryTime =
-                string.IsNullOrEmpty(data.lastFreeLotteryTime) ? default : Convert.ToDateTime(data.lastFreeLotteryTime);
+                string.IsNullOrEmpty(data.lastFreeLotteryTime) ? default : Convert.ToDateTime(data.lastFreeLotteryTime, CultureInfo.InvariantCulture);
 
             //——————————————————————————————————————————————————
             //原料

@@ -34,14 +34,14 @@ namespace EvlaLio.Games.YLGY
         public int level => data.level;
         public bool isMaxLevel => level == this.levelUpCasts.Count;
         public bool isCanLevelUp => isMaxLevel == false && exp_cur >= levelUpCasts[level];
-        public int price => setting.Rarity.Prices[data.level - 1];
+        public int price => setting.Rarity.Prices[System.Math.Max(data.level - 1, 0)];
         public int price_nextLevel => data.level >= setting.Rarity.Prices.Count ? 0 : setting.Rarity.Prices[data.level];
 
-        public int achieveRequest => setting.Rarity.AchieveRequests[data.achive];
+        public int achieveRequest => setting.Rarity.AchieveRequests[System.Math.Min(data.achive, setting.Rarity.AchieveRequests.Count - 1)];
 
-        public int achieveReward => setting.Rarity.AchieveRewards[data.achive];
+        public int achieveReward => setting.Rarity.AchieveRewards[System.Math.Min(data.achive, setting.Rarity.AchieveRewards.Count - 1)];
 
-        public bool isCanAchieve => data.orderCount >= achieveRequest;
+        public bool isCanAchieve => data.achive < setting.Rarity.AchieveRequests.Count && data.orderCount >= achieveRequest;
 
         public event System.Action evt_onExpChanged;
         public event System.Action evt_onLevelChanged;

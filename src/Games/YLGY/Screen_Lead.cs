@@ -15,6 +15,9 @@ namespace EvlaLio.Games.YLGY
         Action m_onNext;
         Canvas m_canvas;
         GraphicRaycaster m_raycast;
+        bool m_isCanvasAdded;
+        bool m_isRaycastAdded;
+        (bool, int) m_lastSorting;
 
         public override void OnInit()
         {
@@ -51,6 +54,8 @@ namespace EvlaLio.Games.YLGY
             {
                 m_canvas = target.GetComponent<Canvas>();
                 m_raycast = target.GetComponent<GraphicRaycaster>();
+                m_isCanvasAdded = m_canvas == null;
+                m_isRaycastAdded = m_raycast == null;
                 if (m_canvas == null)
                 {
                     m_canvas = target.gameObject.AddComponent<Canvas>();
@@ -59,6 +64,7 @@ namespace EvlaLio.Games.YLGY
                 {
                     m_raycast = target.gameObject.AddComponent<GraphicRaycaster>();
                 }
+                m_lastSorting = (m_canvas.overrideSorting, m_canvas.sortingOrder);
                 m_canvas.overrideSorting = true;
                 m_canvas.sortingOrder = 10001;
             }
@@ -73,14 +79,14 @@ namespace EvlaLio.Games.YLGY
 
         void ClearCanvas()
         {
-            if (m_raycast != null)
+            if (m_raycast != null && m_isRaycastAdded)
             {
                 GameObject.Destroy(m_raycast);
             }
             if (m_canvas != null)
             {
-                m_canvas.overrideSorting = false;
-                GameObject.Destroy(m_canvas);
+                (m_canvas.overrideSorting, m_canvas.sortingOrder) = m_lastSorting;
+                if (m_isCanvasAdded) GameObject.Destroy(m_canvas);
             }
         }
     }

@@ -90,7 +90,7 @@ namespace EvlaLio.Games.YLGY
 
         void AntiAdditionCallback(int code, string msg)
         {
-            Debug.LogFormat($"code: {code} error Message: {msg}");
+            Debug.LogFormat("code: {0} error Message: {1}", code, msg);
             if (code == 500)
             {
                 Debug.Log("防沉迷:登录成功");

@@ -56,6 +56,10 @@ public class Screen_ProductionDetail : ScreenBase<Screen_ProductionDetail>
     /// </summary>
 	public override void OnHide()
     {
+        if(m_pd!=null)
+        {
+            m_pd.evt_onLevelChanged -= RefreshView;
+        }
     }
 
     public void ShowDetail(ProductionProxy production, List<ProductionProxy> pds)

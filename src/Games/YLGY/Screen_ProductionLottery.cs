@@ -143,6 +143,8 @@ namespace EvlaLio.Games.YLGY
                 }
                 gm.mgr_ad.PlayVideo((PlayADResultType evt) =>
                 {
+                    if (evt == PlayADResultType.failure) return;
+
                     // The cooldown starts from the time fetched before the ad played, not from
                     // when the ad finished.
                     gm.proxy.shop.lastFreeLotteryTime = now;
@@ -267,7 +269,7 @@ namespace EvlaLio.Games.YLGY
             {
                 result_ingDrawers[i].SetUp(production.setting.IngredientSettings[i]);
             }
-            go_isFirstGetted.gameObject.SetActive(production.data.exp > 1);
+            go_isFirstGetted.gameObject.SetActive(production.data.exp == 1);
         }
 
 

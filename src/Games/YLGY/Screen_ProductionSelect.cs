@@ -116,7 +116,7 @@ namespace EvlaLio.Games.YLGY
                slot.SetUp(item)
                    .SetIsSelected(item == proxy.mainlyPopularize)
                    .SetOnClick(() => {
-                       ClickDetailSlot(slot);
+                       ClickMenuSlot(slot);
                    });
                m_slot_menus.Add(slot);
            });

@@ -105,7 +105,7 @@ namespace EvlaLio.Games.YLGY
                 img_icon.sprite = gm.mgr_asset.spr_satffSpliter;
 
                 btn_levelUp.gameObject.SetActive(!proxy.isMaxLevel);
-                btn_levelUp.isInteractable = state == StaffSlot.StaffState.Content;
+                btn_levelUp.isInteractable = state != StaffSlot.StaffState.Lock;
                 btn_levelUp.onClick = () =>
                 {
                     if (gm.proxy.TryUseMoney((proxy.curLevelSetting ?? proxy.nextLevelSetting).cast))
@@ -142,7 +142,7 @@ namespace EvlaLio.Games.YLGY
                 img_icon.sprite = gm.mgr_asset.spr_staffMaker;
 
                 btn_levelUp.gameObject.SetActive(!proxy.isMaxLevel);
-                btn_levelUp.isInteractable = state == StaffSlot.StaffState.Content;
+                btn_levelUp.isInteractable = state != StaffSlot.StaffState.Lock;
                 btn_levelUp.onClick = () =>
                 {
                     if (gm.proxy.TryUseMoney((proxy.curLevelSetting ?? proxy.nextLevelSetting).cast))

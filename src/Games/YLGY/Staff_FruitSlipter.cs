@@ -19,6 +19,7 @@ namespace EvlaLio.Games.YLGY
         {
             ClearHand();
             ClearResult();
+            m_orders.Clear();
             this.proxy = proxy;
             this.station = station;
             if (data is null) return this;
@@ -40,7 +41,7 @@ namespace EvlaLio.Games.YLGY
                 }
                 else
                 {
-                    Debug.LogError("未找到员工的订单:" + JsonUtility.ToJson(id));
+                    Debug.LogError("未找到员工的订单:" + id);
                 }
             }
 

@@ -20,6 +20,7 @@ namespace EvlaLio.Games.YLGY
         {
             ClearHand();
             ClearResult();
+            m_orders.Clear();
             this.proxy = proxy;
             this.station = station;
             if (data is null)

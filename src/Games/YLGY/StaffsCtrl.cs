@@ -76,6 +76,10 @@ namespace EvlaLio.Games.YLGY
         {
             gm.proxy.shop.evt_onLevelChanged -= RefreshView;
             gm.proxy.shop.evt_onAnyStaffLevelChanged -= RefreshView;
+            m_spliters.ForEach(item => gm.mgr_pool.Despawn(item));
+            m_spliters.Clear();
+            m_makers.ForEach(item => gm.mgr_pool.Despawn(item));
+            m_makers.Clear();
         }
 
         public void OnUpdate(GameFrameInfo info)

@@ -17,9 +17,9 @@ namespace EvlaLio.Games.YLGY
         public void ShowWords(string words, float duration = 2, Action onComplete = null)
         {
             text.text = words;
-            // Completing the previous timer runs its callback, including the despawn, before the
-            // new timer is built.
-            this.twn?.Complete();
+            // Killing the previous timer keeps its despawn from taking this box away from the new
+            // words.
+            this.twn?.Kill();
             var twn = DOTween.Sequence();
             // An empty tween used only as a timer.
             twn.Append(DOTween.To(() => 0, (value) => { }, 0, duration));
