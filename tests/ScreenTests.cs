@@ -9,6 +9,8 @@ namespace Tests
 {
     public class ScreenTests
     {
+        static readonly FieldInfo AdHandler = typeof(Mgr_AD).GetField("m_handler", BindingFlags.NonPublic | BindingFlags.Instance);
+
         static void AssertMasksFollowTheMenu()
         {
             var used = shop.usingProductions.SelectMany(p => p.ingredients).ToList();
@@ -80,13 +82,12 @@ namespace Tests
             Assert.Contains("抽奖次数不足", Run("click btn_draw", "show"));
             Until(() => lottery.btn_video.isInteractable);
             // a failed ad draws nothing and starts no cooldown
-            var field = typeof(Mgr_AD).GetField("m_handler", BindingFlags.NonPublic | BindingFlags.Instance);
-            var handler = field.GetValue(gm.mgr_ad);
-            field.SetValue(gm.mgr_ad, null);
+            var handler = AdHandler.GetValue(gm.mgr_ad);
+            AdHandler.SetValue(gm.mgr_ad, null);
             Run("click btn_video");
             Until(() => Run("show tr_pop").Contains("广告错误"));
             Assert.Equal(1, Gained());
-            field.SetValue(gm.mgr_ad, handler);
+            AdHandler.SetValue(gm.mgr_ad, handler);
             Run("click btn_video");
             Until(() => Gained() == 2);
             Assert.Contains("等待广告冷却中", Run("click btn_jump", "click btn_video", "show"));
@@ -198,12 +199,11 @@ namespace Tests
         public void AdHandlerChecksLoadsOnlyLogsAndIsMissedWithoutIt()
         {
             Start();
-            var field = typeof(Mgr_AD).GetField("m_handler", BindingFlags.NonPublic | BindingFlags.Instance);
-            var handler = (IADHandler)field.GetValue(gm.mgr_ad);
+            var handler = (IADHandler)AdHandler.GetValue(gm.mgr_ad);
             Assert.True(handler.CheckAD(new ADRequest()).isReady);
             handler.LoadAD(new ADRequest());
             Assert.Contains("自动加载,已忽略", Log);
-            field.SetValue(gm.mgr_ad, null);
+            AdHandler.SetValue(gm.mgr_ad, null);
             Assert.Contains("广告错误", Run("click btn_addEnergy", "click btn_video", "show"));
             Assert.Equal(30, gm.proxy.data.energy);
         }
