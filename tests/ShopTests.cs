@@ -37,7 +37,7 @@ namespace Tests
             Start(signedIn: false);
             Run("click btn_login", "click btn_login");
             Assert.Contains("正在登录中...", Run("show"));
-            Until(() => PlayerPrefs.HasKey(GameManager.c_antiAdditionKey));
+            Until(() => PlayerPrefs.HasKey(GameManager.c_antiAddictionKey));
             var screen = Run("show");
             Assert.Contains("Screen_MilkTeaShop(Clone)", screen);
             Assert.DoesNotContain("btn_login", screen);

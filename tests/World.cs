@@ -47,7 +47,7 @@ namespace Tests
             var game = Launch();
             if (signedIn)
             {
-                PlayerPrefs.SetString(GameManager.c_antiAdditionKey, "防沉迷:登录成功");
+                PlayerPrefs.SetString(GameManager.c_antiAddictionKey, "防沉迷:登录成功");
             }
             Player.Session.Frames(2);
             return game;

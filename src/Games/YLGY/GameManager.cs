@@ -19,7 +19,7 @@ namespace EvlaLio.Games.YLGY
         /// <summary>
         /// 防沉迷Key
         /// </summary>
-        public static string c_antiAdditionKey = "防沉迷标记";
+        public static string c_antiAddictionKey = "防沉迷标记";
         #region  单例模式
 
         static GameManager _instance;
@@ -97,7 +97,7 @@ namespace EvlaLio.Games.YLGY
             };
             // Until the anti-addiction key exists in PlayerPrefs, the login screen is shown
             // instead of the shop.
-            if(!PlayerPrefs.HasKey(c_antiAdditionKey)){
+            if(!PlayerPrefs.HasKey(c_antiAddictionKey)){
                 mgr_ui.Pop<Screen_Login>();
             }
             else{

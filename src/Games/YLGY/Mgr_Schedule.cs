@@ -78,16 +78,16 @@ namespace EvlaLio.Games.YLGY
         public override void Update()
         {
             //1.设置时间
-            var realDeltaTime = Time.deltaTime;
-            var gameDeltaTime = Time.deltaTime * (m_isSpeedUp ? speedUpScale : 1f);
+            var unScaledDeltaTime = Time.deltaTime;
+            var realDeltaTime = Time.deltaTime * (m_isSpeedUp ? speedUpScale : 1f);
 
-            var deltaTime = gameDeltaTime * gameTimeScale;
+            var gameDeltaTime = realDeltaTime * gameTimeScale;
             var lastGameTime = gm.proxy.gameTime;
-            gm.proxy.gameTime += TimeSpan.FromSeconds(deltaTime);
+            gm.proxy.gameTime += TimeSpan.FromSeconds(gameDeltaTime);
             var curGameTime = gm.proxy.gameTime;
 
             m_gameFrameInfo = new GameFrameInfo()
-                { unScaledDeltaTime = realDeltaTime, realDeltaTime = gameDeltaTime, gameDeltaTime = deltaTime, lastGameTime =  lastGameTime, curGameTime =  curGameTime};
+                { unScaledDeltaTime = unScaledDeltaTime, realDeltaTime = realDeltaTime, gameDeltaTime = gameDeltaTime, lastGameTime =  lastGameTime, curGameTime =  curGameTime};
 
             UpdateEnergyRecover(Time.deltaTime);
             UpdateSpeedUp(m_gameFrameInfo);

@@ -22,7 +22,7 @@ namespace EvlaLio.Games.YLGY
             btn_login.onClick = ()=>Login();
 
             var config = new AntiAddictionConfig() { gameId = client_id,useTapLogin=true,showSwitchAccount=false};
-            AntiAddictionUIKit.Init(config, AntiAdditionCallback);
+            AntiAddictionUIKit.Init(config, AntiAddictionCallback);
 
         }
 
@@ -88,14 +88,14 @@ namespace EvlaLio.Games.YLGY
             }
         }
 
-        void AntiAdditionCallback(int code, string msg)
+        void AntiAddictionCallback(int code, string msg)
         {
             Debug.LogFormat("code: {0} error Message: {1}", code, msg);
             if (code == 500)
             {
                 Debug.Log("防沉迷:登录成功");
                 Hide();
-                PlayerPrefs.SetString(GameManager.c_antiAdditionKey,"防沉迷:登录成功");
+                PlayerPrefs.SetString(GameManager.c_antiAddictionKey,"防沉迷:登录成功");
                 gm.mgr_ui.RouteTo<Screen_MilkTeaShop>();
             }
         }

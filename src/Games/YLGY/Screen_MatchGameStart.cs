@@ -138,8 +138,8 @@ namespace EvlaLio.Games.YLGY
 			gm.mgr_ui.ShowEnergyTip($"-{GameManager.c_PlayGameCastEnergy}", btn_start.transform, 0.8f);
 
 			Hide();
-			int curSpeed = gm.proxy.shop.curLevelSetting.fruitLevel-1;
-			Screen_MatchGame.instance.StartGame(curSpeed,m_types);
+			int level = gm.proxy.shop.curLevelSetting.fruitLevel-1;
+			Screen_MatchGame.instance.StartGame(level,m_types);
 			m_types = null;
 			m_refreshCount = 0;
 		}

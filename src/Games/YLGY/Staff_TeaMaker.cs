@@ -58,7 +58,7 @@ namespace EvlaLio.Games.YLGY
             m_cur = m_orders.FirstOrDefault(item => item.state == OrderState.Making && (item.step == StepState.Waiting || item.step == StepState.Doing));
 
             //从队列中分配订单
-            if (m_cur == null && m_orders.Count < GameManager.c_MaxSpliterOrderCount)
+            if (m_cur == null && m_orders.Count < GameManager.c_MaxMakerOrderCount)
             {
                 m_cur = shop.ordersCtrl.GetNeedMakeOrder();
                 if (m_cur is not null)
