@@ -39,7 +39,7 @@ namespace EvlaLio
             }
             // Subscribes to the SDK events and hands every placement to auto-load. Each call adds
             // another set of handlers.
-            autoRewardAD.Regiester((rewardChannalPlacementIds));
+            autoRewardAD.Register((rewardChannalPlacementIds));
             return this;
         }
         AutoRewardAD autoRewardAD = new();
@@ -66,7 +66,7 @@ namespace EvlaLio
             /// </summary>
             string m_playingKey;
             Action<PlayADResultType> m_adCallback;
-            public void Regiester(List<string> rewardChannalPlacementIds)
+            public void Register(List<string> rewardChannalPlacementIds)
             {
                 ATRewardedAutoVideo.Instance.client.onAdLoadEvent += Client_onAdLoadEvent;
                 ATRewardedAutoVideo.Instance.client.onAdLoadFailureEvent += Client_onAdLoadFailureEvent;
@@ -98,7 +98,7 @@ namespace EvlaLio
 
             public void LoadAD(string placementId)
             {
-                // Placements are loaded automatically since Regiester, so nothing is requested
+                // Placements are loaded automatically since Register, so nothing is requested
                 // here.
                 Debug.Log("自动加载,已忽略");
             }

@@ -67,7 +67,7 @@ namespace EvlaLio.Games.YLGY
         }
 
 
-        public GamePad RefershView()
+        public GamePad RefreshView()
         {
             RefreshView_Clickable();
             text_mulit.text = GameManager.instance.proxy.shop.curLevelSetting.fruitMulti == 1 ? "" :
@@ -124,7 +124,7 @@ namespace EvlaLio.Games.YLGY
         /// </summary>
         /// <param name="duration"></param>
         /// <returns></returns>
-        public GamePad MacthDispear(float duration = 0.2f, int fx_id = 0)
+        public GamePad MatchDisappear(float duration = 0.2f, int fx_id = 0)
         {
             transform.localScale = Vector3.one;
             var seq = transform.DOScale(Vector3.zero, duration).OnComplete(() =>

@@ -115,10 +115,10 @@ namespace EvlaLio.Games.YLGY
             var matchs = ScreenBase<Screen_MatchGame>.instance.proxy.data.matchs;
             m_slots.ForEach(item =>
             {
-                var val1 = matchs.FirstOrDefault(t => t.id == item.setting.id)?.count ?? 0;
-                var val2 = (m_total[item.setting] - val1) * GameManager.instance.proxy.shop.curLevelSetting.fruitMulti;
+                var matchedCount = matchs.FirstOrDefault(t => t.id == item.setting.id)?.count ?? 0;
+                var leftCount = (m_total[item.setting] - matchedCount) * GameManager.instance.proxy.shop.curLevelSetting.fruitMulti;
 
-                item.SetUpCountText(val2.ToString());
+                item.SetUpCountText(leftCount.ToString());
             });
         }
 

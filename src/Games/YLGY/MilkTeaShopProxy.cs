@@ -115,9 +115,9 @@ namespace EvlaLio.Games.YLGY
                 //如果没有则添加
                 if (Enumerable.FirstOrDefault(m_productions, ing => ing.setting == item) == null)
                 {
-                    var prodoctData = new ProductionData() { id = item.id };
-                    var proxy = new ProductionProxy(prodoctData, this);
-                    data.productions.Add(prodoctData);
+                    var productionData = new ProductionData() { id = item.id };
+                    var proxy = new ProductionProxy(productionData, this);
+                    data.productions.Add(productionData);
                     m_productions.Add(proxy);
                 }
             }

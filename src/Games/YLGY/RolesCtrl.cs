@@ -68,16 +68,16 @@ namespace EvlaLio.Games.YLGY
                 m_roleSpawnStep++;
             }
 
-            var count1 = tr_roleLayer.childCount;
-            var list = new List<Transform>(count1);
-            for (int i = 0; i < count1; i++)
+            var childCount = tr_roleLayer.childCount;
+            var list = new List<Transform>(childCount);
+            for (int i = 0; i < childCount; i++)
             {
                 list.Add(tr_roleLayer.GetChild(i));
             }
 
             list = list.OrderBy(x => -x.transform.position.y).ToList();
 
-            for (int i = 0; i < count1; i++)
+            for (int i = 0; i < childCount; i++)
             {
                 list[list.Count - 1 - i].SetAsFirstSibling();
             }

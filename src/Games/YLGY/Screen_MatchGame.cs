@@ -111,7 +111,7 @@ namespace EvlaLio.Games.YLGY
 
 
             // 刷新View
-            m_allPads.ForEach(item => item.RefershView());
+            m_allPads.ForEach(item => item.RefreshView());
 
             m_isBusy = false;
         }
@@ -471,14 +471,14 @@ namespace EvlaLio.Games.YLGY
         public void WashSlot()
         {
             // 获取当前所有牌位
-            var arrPdas = m_level.GetPads();
+            var arrPads = m_level.GetPads();
             // 获取数据
-            var arrTyps = arrPdas.Select(item => item.proxy.ingredient).ToList();
-            foreach (var pad in arrPdas)
+            var arrTypes = arrPads.Select(item => item.proxy.ingredient).ToList();
+            foreach (var pad in arrPads)
             {
-                int index = Random.Range(0, arrTyps.Count);
-                var item = arrTyps[index];
-                arrTyps.RemoveAt(index);
+                int index = Random.Range(0, arrTypes.Count);
+                var item = arrTypes[index];
+                arrTypes.RemoveAt(index);
                 pad.proxy.ingredient = item;
                 pad.RefreshView_Type(0);
             }
@@ -510,7 +510,7 @@ namespace EvlaLio.Games.YLGY
                 {
                     m_slotPads.Remove(item);
                     m_allPads.Remove(item);
-                    item.MacthDispear();
+                    item.MatchDisappear();
 
                     // 进度UI表现
                     proxy.AddMatchedIngredient(item.proxy.ingredient.setting.id);

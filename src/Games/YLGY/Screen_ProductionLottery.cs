@@ -8,7 +8,7 @@ namespace EvlaLio.Games.YLGY
 {
     /// <summary>
     /// Lottery screen. A normal draw spends one lottery ticket. A video draw is free after an ad,
-    /// with a cooldown of c_FreeCoolDowmMinute measured against online time.
+    /// with a cooldown of c_FreeCoolDownMinute measured against online time.
     /// </summary>
     public class Screen_ProductionLottery : ScreenBase<Screen_ProductionLottery>
     {
@@ -49,7 +49,7 @@ namespace EvlaLio.Games.YLGY
 
         System.TimeSpan m_videoCountDown;
 
-        public static float c_FreeCoolDowmMinute = 5f;
+        public static float c_FreeCoolDownMinute = 5f;
 
         public override void OnInit()
         {
@@ -104,11 +104,11 @@ namespace EvlaLio.Games.YLGY
         /// </summary>
         System.TimeSpan GetVideoCountDown(System.DateTime now)
         {
-            var c = System.TimeSpan.FromMinutes(c_FreeCoolDowmMinute) - (now - gm.proxy.shop.lastFreeLotteryTime);
-            if (c.TotalSeconds <= 0)
+            var left = System.TimeSpan.FromMinutes(c_FreeCoolDownMinute) - (now - gm.proxy.shop.lastFreeLotteryTime);
+            if (left.TotalSeconds <= 0)
                 return System.TimeSpan.Zero;
             else
-                return c;
+                return left;
         }
 
         void NormalDraw()
@@ -148,7 +148,7 @@ namespace EvlaLio.Games.YLGY
                     // The cooldown starts from the time fetched before the ad played, not from
                     // when the ad finished.
                     gm.proxy.shop.lastFreeLotteryTime = now;
-                    m_videoCountDown = System.TimeSpan.FromMinutes(c_FreeCoolDowmMinute);
+                    m_videoCountDown = System.TimeSpan.FromMinutes(c_FreeCoolDownMinute);
                     Draw();
                 });
             });
@@ -217,7 +217,7 @@ namespace EvlaLio.Games.YLGY
         {
             // Complete runs each OnComplete, so skipping shows the result at once. Clearing the
             // list makes a second tap do nothing.
-            m_twns.ForEach(m_twn => m_twn.Complete());
+            m_twns.ForEach(twn => twn.Complete());
             m_twns.Clear();
         }
 

@@ -28,16 +28,16 @@ namespace EvlaLio.Games.YLGY
         {
             for (int i = 0; i < spliterSlots.Count; i++)
             {
-                var temp = spliterSlots[i];
-                temp.btn_click.onClick = () => ShowDetail(temp);
-                temp.SetSelected(false);
+                var slot = spliterSlots[i];
+                slot.btn_click.onClick = () => ShowDetail(slot);
+                slot.SetSelected(false);
             }
 
             for (int i = 0; i < makersSlots.Count; i++)
             {
-                var temp = makersSlots[i];
-                temp.btn_click.onClick = () => ShowDetail(temp);
-                temp.SetSelected(false);
+                var slot = makersSlots[i];
+                slot.btn_click.onClick = () => ShowDetail(slot);
+                slot.SetSelected(false);
             }
         }
 

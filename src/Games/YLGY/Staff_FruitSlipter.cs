@@ -157,9 +157,9 @@ namespace EvlaLio.Games.YLGY
         private void RefreshResult()
         {
             ClearResult();
-            var _os = m_orders.Where(item => (item.state == OrderState.Spliting && item.step == StepState.Done)
+            var readyOrders = m_orders.Where(item => (item.state == OrderState.Spliting && item.step == StepState.Done)
                                         || (item.state == OrderState.Making && item.step == StepState.Waiting)).ToList();
-            _os.ForEach(item =>
+            readyOrders.ForEach(item =>
             {
                 FruitBowl bowl = gm.mgr_pool.Spawn(shop.staffsCtrl.pfb_fruitBowl, tr_result);
                 bowl.SetUp(shop.staffsCtrl.spr_splite);

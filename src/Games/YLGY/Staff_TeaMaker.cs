@@ -143,9 +143,9 @@ namespace EvlaLio.Games.YLGY
         private void RefreshResult()
         {
             ClearResult();
-            var _os = m_orders.Where(item => (item.state == OrderState.Making && item.step == StepState.Done)
+            var readyOrders = m_orders.Where(item => (item.state == OrderState.Making && item.step == StepState.Done)
                                         || (item.state == OrderState.Pop && item.step == StepState.Waiting)).ToList();
-            _os.ForEach(item =>
+            readyOrders.ForEach(item =>
             {
                 FruitBowl bowl = gm.mgr_pool.Spawn(shop.staffsCtrl.pfb_fruitBowl, tr_result);
                 ProductionProxy p = shop.proxy.productions.First(itemPd => itemPd.setting.id == item.product_id);

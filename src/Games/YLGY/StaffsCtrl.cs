@@ -51,10 +51,10 @@ namespace EvlaLio.Games.YLGY
 
             for (int i = 0; i < shop.proxy.spliters.Count; i++)
             {
-                Staff_FruitSlipter staffSlpliter = gm.mgr_pool.Spawn(pfb_spliter, tr_spliterLayer);
-                staffSlpliter.SetUp(shop.proxy.spliters[i], station_spliters[i]);
-                staffSlpliter.transform.position = station_spliters[i].tr_staffPoint.position;
-                m_spliters.Add(staffSlpliter);
+                Staff_FruitSlipter staffSpliter = gm.mgr_pool.Spawn(pfb_spliter, tr_spliterLayer);
+                staffSpliter.SetUp(shop.proxy.spliters[i], station_spliters[i]);
+                staffSpliter.transform.position = station_spliters[i].tr_staffPoint.position;
+                m_spliters.Add(staffSpliter);
             }
 
             for (int i = 0; i < shop.proxy.makers.Count; i++)
@@ -100,19 +100,19 @@ namespace EvlaLio.Games.YLGY
             m_btn_addSpliter = null;
             m_btn_addMaker = null;
 
-            StaffData_FruitSlipter s = shop.proxy.data.spliters.Take(shop.proxy.curLevelSetting.maxSpliter).FirstOrDefault(item => item.level == 0);
-            StaffData_TeaMaker m = shop.proxy.data.makers.Take(shop.proxy.curLevelSetting.maxMaker).FirstOrDefault(item => item.level == 0);
+            StaffData_FruitSlipter freeSpliter = shop.proxy.data.spliters.Take(shop.proxy.curLevelSetting.maxSpliter).FirstOrDefault(item => item.level == 0);
+            StaffData_TeaMaker freeMaker = shop.proxy.data.makers.Take(shop.proxy.curLevelSetting.maxMaker).FirstOrDefault(item => item.level == 0);
 
-            if (s is not null)
+            if (freeSpliter is not null)
             {
                 m_btn_addSpliter = gm.mgr_pool.Spawn(pfb_btn_add, shop.transform);
-                m_btn_addSpliter.transform.position = station_spliters[shop.proxy.data.spliters.IndexOf(s)].tr_staffPoint.position;
+                m_btn_addSpliter.transform.position = station_spliters[shop.proxy.data.spliters.IndexOf(freeSpliter)].tr_staffPoint.position;
                 m_btn_addSpliter.onClick = AddSpliter;
             }
-            if (m is not null)
+            if (freeMaker is not null)
             {
                 m_btn_addMaker = gm.mgr_pool.Spawn(pfb_btn_add, shop.transform);
-                m_btn_addMaker.transform.position = station_makers[shop.proxy.data.makers.IndexOf(m)].tr_staffPoint.position;
+                m_btn_addMaker.transform.position = station_makers[shop.proxy.data.makers.IndexOf(freeMaker)].tr_staffPoint.position;
                 m_btn_addMaker.onClick = AddMaker;
             }
         }
