@@ -39,7 +39,7 @@ namespace EvlaLio
             }
             // Subscribes to the SDK events and hands every placement to auto-load. Each call adds
             // another set of handlers.
-            autoRewardAD.Register((rewardChannalPlacementIds));
+            autoRewardAD.Register(rewardChannalPlacementIds);
             return this;
         }
         AutoRewardAD autoRewardAD = new();
@@ -86,8 +86,7 @@ namespace EvlaLio
                 var rst = ATRewardedAutoVideo.Instance.checkAutoAdStatus(placementId);
                 try
                 {
-                    var res = JsonConvert.DeserializeObject<ADCheckResult>(rst);
-                    return res;
+                    return JsonConvert.DeserializeObject<ADCheckResult>(rst);
                 }
                 catch (Exception)
                 {
@@ -122,7 +121,7 @@ namespace EvlaLio
                     await Task.Yield();
                     await Task.Yield();
                     Debug.Log("cd InvokePlayADCallback yield ");
-                    m_adCallback?.Invoke(resultType); ;
+                    m_adCallback?.Invoke(resultType);
                     m_playingKey = null;
                     m_adCallback = null;
                 }

@@ -127,7 +127,7 @@ namespace EvlaLio.Games.YLGY
         public GamePad MatchDisappear(float duration = 0.2f, int fx_id = 0)
         {
             transform.localScale = Vector3.one;
-            var seq = transform.DOScale(Vector3.zero, duration).OnComplete(() =>
+            transform.DOScale(Vector3.zero, duration).OnComplete(() =>
             {
                 Destroy(gameObject);
             });

@@ -69,8 +69,7 @@ namespace EvlaLio.Games.YLGY
                 }
             };
 
-            Screen_MatchGame screen = ScreenBase<Screen_MatchGame>.instance;
-            screen.evt_onMatch += RefreshView_Count;
+            ScreenBase<Screen_MatchGame>.instance.evt_onMatch += RefreshView_Count;
 
             RefreshView_Count();
         }

@@ -24,9 +24,7 @@ namespace EvlaLio.Games.YLGY
                     return;
                 for (var index = 0; index < list.Count; index++)
                 {
-                    var item = list[index];
-                    var index_sort = index;
-                    act.Invoke(item, index_sort);
+                    act.Invoke(list[index], index);
                 }
             }
         }

@@ -108,7 +108,7 @@ namespace EvlaLio.Games.YLGY
             for (int i = 0; i < GameManager.c_OrderCount; i++)
             {
                 seat = i;
-                if (GetOrderBySeat((int) seat) == null)
+                if (GetOrderBySeat(seat) == null)
                 {
                     break;
                 }
@@ -118,7 +118,7 @@ namespace EvlaLio.Games.YLGY
             {
                 id = id,
                 product_id = product_type,
-                seat = (int) seat,
+                seat = seat,
                 role = customer,
                 rank = m_rank++,
                 state = OrderState.Creating,

@@ -61,7 +61,7 @@ namespace EvlaLio.Games.YLGY
             btn_get.isInteractable = proxy.isCanAchieve;
             go_achieve.SetActive(proxy.isCanAchieve);
             go_unachieve.SetActive(!proxy.isCanAchieve);
-            sld_progress.normalizedValue = (float)proxy.data.orderCount / (float)proxy.achieveRequest;
+            sld_progress.normalizedValue = (float)proxy.data.orderCount / proxy.achieveRequest;
             text_progress.text = string.Format("{0}/{1}", proxy.data.orderCount, proxy.achieveRequest);
             text_rewardCount.text = string.Format("x{0}", proxy.achieveReward);
             text_des.text = string.Format("制作{0}{1}次可领取奖励", proxy.setting.name, proxy.achieveRequest);

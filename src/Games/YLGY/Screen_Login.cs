@@ -49,7 +49,7 @@ namespace EvlaLio.Games.YLGY
             m_isLoging = true;
             try
             {
-                var accessToken = await TapLogin.Login();
+                await TapLogin.Login();
                 Debug.Log("TapTap 登录成功");
             }
             catch (Exception e)

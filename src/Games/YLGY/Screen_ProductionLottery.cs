@@ -177,8 +177,7 @@ namespace EvlaLio.Games.YLGY
 
             for (int i = 0; i < 3; i++)
             {
-                Tween m_twn = slot_drawers[i].ShowDraw(ings[i],gm.mgr_asset.ingredient.list, 8f,40, i);
-                m_twns.Add(m_twn);
+                m_twns.Add(slot_drawers[i].ShowDraw(ings[i],gm.mgr_asset.ingredient.list, 8f,40, i));
             }
 
             // The result is shown only when the third reel's tween completes. This includes when

@@ -145,7 +145,7 @@ namespace EvlaLio.Games.YLGY
         void OnOrderChanged()
         {
             sld_exp.normalizedValue =
-                (float) shop.proxy.curOrderCount / (float) shop.proxy.curLevelSetting.levelUpOrder;
+                (float) shop.proxy.curOrderCount / shop.proxy.curLevelSetting.levelUpOrder;
         }
 
         void AddEnergy()

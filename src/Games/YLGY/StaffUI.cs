@@ -65,16 +65,12 @@ namespace EvlaLio.Games.YLGY
         {
             for (int i = 0; i < spliterSlots.Count; i++)
             {
-                var slot = spliterSlots[i];
-                var index = i;
-                slot.SetUp(index, proxy.spliters[i]);
+                spliterSlots[i].SetUp(i, proxy.spliters[i]);
             }
 
             for (int i = 0; i < makersSlots.Count; i++)
             {
-                var slot = makersSlots[i];
-                var index = i;
-                slot.SetUp(index, proxy.makers[i]);
+                makersSlots[i].SetUp(i, proxy.makers[i]);
             }
 
             ShowDetail(m_cur);

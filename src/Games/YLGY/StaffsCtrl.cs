@@ -124,14 +124,12 @@ namespace EvlaLio.Games.YLGY
 
         private void AddSpliter()
         {
-            StaffProxy_Spliter p = shop.proxy.spliters.FirstOrDefault(item => item.data.level == 0);
-            p.LevelUp();
+            shop.proxy.spliters.FirstOrDefault(item => item.data.level == 0).LevelUp();
         }
 
         private void AddMaker()
         {
-            StaffProxy_Maker p = shop.proxy.makers.FirstOrDefault(item => item.data.level == 0);
-            p.LevelUp();
+            shop.proxy.makers.FirstOrDefault(item => item.data.level == 0).LevelUp();
         }
     }
 }
