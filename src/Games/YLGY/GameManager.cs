@@ -81,7 +81,7 @@ namespace EvlaLio.Games.YLGY
             else
             {
                 data = new GameData();
-                data.energy = 30;
+                data.energy = GameDataProxy.maxEnergy;
                 data.speedUpFill = 1f;
                 // Default DateTime plus 9 h, written as a string in the invariant culture's format.
                 data.gameTime = Convert.ToString(new DateTime() + TimeSpan.FromHours(9), CultureInfo.InvariantCulture);

@@ -78,7 +78,7 @@ namespace EvlaLio.Games.YLGY
 
 		void RefreshView_EnergyChanged()
 		{
-			text_energy.text = gm.proxy.data.energy.ToString()+"/30";
+			text_energy.text = gm.proxy.data.energy.ToString()+"/"+GameDataProxy.maxEnergy;
 		}
 
 		void Back()
